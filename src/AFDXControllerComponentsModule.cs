@@ -4,7 +4,6 @@
  * lists. Nothing is registered with the container.
  */
 using SelviRa.Core.Helpers;
-using SelviRa.Model.ViewModels;
 using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;

@@ -3,15 +3,12 @@ using SelviRa.Interfaces.ComponentInterface;
 using SelviRa.Model.CodeGeneratorModels;
 using SelviRa.Model.Enums;
 using SelviRa.Model.ExportModel;
-using SelviRa.Model.ExportModel.ControllerComponents.MsgWFDXController;
+using SelviRa.AFDXControllerComponents.Models.ExportModel;
 using SelviRa.Model.InnerModel;
 using SelviRa.Model.InnerModel.ControllerMsgModels;
 using SelviRa.Model.InnerModel.TreeNode;
 using SelviRa.Model.InnerModel.VariableModel;
-using SelviRa.Toolkit.Interfaces;
-using SelviRa.Toolkit.Log;
 using SelviRa.Toolkit.ViewMdoels;
-using SelviRa.Toolkit.Views;
 using SelviRa.Core.ViewModels;
 using SelviRa.Interfaces.CodeGenerator;
 using Newtonsoft.Json;
@@ -87,7 +84,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                             {
                                 if(msg.msg.SignalInMsgs.Count > 0)
                                 {
-                                    int d = msg.type;
+                                    int d = (int)msg.type;
                                     if (msg.msg.SignalInMsgs.Count > 0)
                                     {
                                         MsgDataInfoViewModel itemNew = new MsgDataInfoViewModel(msg.msg, this);

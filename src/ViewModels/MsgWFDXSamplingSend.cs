@@ -1,8 +1,6 @@
-using SelviRa.AFDXControllerComponents.Models.CodeGeneratorModels;
 using SelviRa.AFDXControllerComponents.Models.ExportModel;
 using SelviRa.CodeGenerator.Core;
 using SelviRa.Core.Helpers;
-using SelviRa.Core.Interfaces;
 using SelviRa.Core.ViewModels;
 using SelviRa.Interfaces;
 using SelviRa.Interfaces.CodeGenerator;
@@ -14,8 +12,6 @@ using SelviRa.Model.ExportModel;
 using SelviRa.Model.InnerModel;
 using SelviRa.Model.InnerModel.ControllerMsgModels;
 using SelviRa.Model.InnerModel.VariableModel;
-using SelviRa.Resource;
-using SelviRa.Toolkit.Interfaces;
 using SelviRa.Toolkit.ViewMdoels;
 using SelviRa.Toolkit.Windows;
 using Newtonsoft.Json;

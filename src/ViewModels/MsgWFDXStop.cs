@@ -1,7 +1,6 @@
 using SelviRa.AFDXControllerComponents.Models.ExportModel;
 using SelviRa.CodeGenerator.Core;
 using SelviRa.Core.Helpers;
-using SelviRa.Core.Interfaces;
 using SelviRa.Core.ViewModels;
 using SelviRa.Interfaces;
 using SelviRa.Interfaces.CodeGenerator;
@@ -11,10 +10,8 @@ using SelviRa.Model.Attributes;
 using SelviRa.Model.CodeGeneratorModels;
 using SelviRa.Model.ExportModel;
 using SelviRa.Model.InnerModel.VariableModel;
-using SelviRa.Resource;
 using SelviRa.Toolkit.ViewMdoels;
 using SelviRa.Toolkit.Windows;
-using HandyControl.Tools.Command;
 using Newtonsoft.Json;
 using Prism.Mvvm;
 using System;

@@ -1,0 +1,15 @@
+/*
+ * Stand-in for MahApps.Metro, which no registry here serves: MetroWindow as a plain WPF window,
+ * under the library's XAML namespace.
+ */
+using System.Windows;
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://metro.mahapps.com/winfx/xaml/controls", "MahApps.Metro.Controls")]
+
+namespace MahApps.Metro.Controls
+{
+    public class MetroWindow : Window
+    {
+    }
+}
