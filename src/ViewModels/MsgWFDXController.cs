@@ -365,7 +365,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             }
             set
             {
-
+                RaisePropertyChanged("isDisplayTip");
             }
         }
 

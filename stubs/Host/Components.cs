@@ -19,12 +19,12 @@ using System.Windows.Controls;
 
 namespace SelviRa.Model
 {
-    public enum ComponentViewStyle { Normal, Send }
+    public enum ComponentViewStyle { Send }
 }
 
 namespace SelviRa.Model.Enums
 {
-    public enum TriggerTypeEnum { None, Conditions }
+    public enum TriggerTypeEnum { Conditions }
 
     public enum VariableType { Obj }
 
@@ -32,7 +32,7 @@ namespace SelviRa.Model.Enums
 
     public enum LibTypeEnum { DLL }
 
-    public enum ImportTypeEnum { Import, FromImport }
+    public enum ImportTypeEnum { FromImport }
 }
 
 namespace SelviRa.Model.Attributes
