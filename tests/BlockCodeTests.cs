@@ -27,8 +27,10 @@ namespace SelviRa.AFDXControllerComponents.Tests
         [Fact]
         public void ReceiveBlockRegistersItsPortAndUnpacksIntoTheMessageVariable()
         {
-            var model = new MsgWFDXRecvModel { recvPort = Port(7), fatherGuid = "ctrl", selectMsgGuid = "m1", VariableGuid = "m1" };
+            var model = new MsgWFDXRecvModel { Guid = "b1", Name = "Recv1", recvPort = Port(7), fatherGuid = "ctrl", selectMsgGuid = "m1", VariableGuid = "m1" };
             var service = new MsgWFDXRecv.ResourceService(model);
+            var block = service.GetBlockResourceModel(codeManagement);
+            Assert.Equal(("b1", "Recv1"), (block.Guid, block.Name));
 
             Assert.Equal("var_ctrl.setRecvMsg(7,eventCall)", service.GetEventFunctionRegistCode(codeManagement));
             Assert.Equal("var_m1_icd.unpack(var_ctrl.recvBuf)" + System.Environment.NewLine + "var_m1.m0 = var_m1_icd.speed\r\nvar_m1.m1 = var_m1_icd.mode\r\n",
@@ -42,8 +44,10 @@ namespace SelviRa.AFDXControllerComponents.Tests
         public void SamplingSendBlockSendsHexData()
         {
             var editInfo = new MsgDataBindingEditInfo { selectMsgGuid = "m1", dataType = MsgDataType.Hex, hexData = "0A1B" };
-            var service = new MsgWFDXSamplingSend.ResourceService(new MsgWFDXSamplingSendModel { sendPort = Port(3), fatherGuid = "ctrl", msgDataBindingEditInfo = editInfo });
+            var service = new MsgWFDXSamplingSend.ResourceService(new MsgWFDXSamplingSendModel { Guid = "b2", Name = "Send1", sendPort = Port(3), fatherGuid = "ctrl", msgDataBindingEditInfo = editInfo });
+            var block = service.GetBlockResourceModel(codeManagement);
 
+            Assert.Equal(("b2", "Send1"), (block.Guid, block.Name));
             Assert.Equal("\r\nsendData=unhex(\"0A1B\")\r\nvar_ctrl.sendMsg(3,sendData)\r\n", service.GetLogicCodeSnippet(codeManagement));
         }
 
@@ -65,12 +69,14 @@ namespace SelviRa.AFDXControllerComponents.Tests
             var endSystem = new AFDXEndSystem { esId = 4 };
             endSystem.sendPorts.Add(Port(1));
             endSystem.recvPorts.Add(Port(2));
+            endSystem.virtualLinks.Add(new AFDXVirtualLink { vlId = 10, dstEsNames = "Pilot's ES," });
             var service = new MsgWFDXStart.ResourceService(new MsgWFDXStartModel { endSystemJson = JsonConvert.SerializeObject(endSystem), fatherGuid = "ctrl" });
 
             var code = service.GetLogicCodeSnippet(codeManagement);
 
-            var json = File.ReadAllText("es.json");
-            Assert.Equal("var_ctrl.open()\r\nvar_ctrl.start('" + json + "')", code);
+            Assert.False(File.Exists("es.json"));
+            var json = File.ReadAllText(Path.Combine(Path.GetTempPath(), "es.json"));
+            Assert.Equal("var_ctrl.open()\r\nvar_ctrl.start('" + json.Replace("Pilot's", "Pilot\\'s") + "')", code);
             var written = JObject.Parse(json);
             Assert.Equal(4, (int)written["esId"]);
             foreach (var port in new[] { written["sendPorts"][0], written["recvPorts"][0] })

@@ -667,6 +667,9 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             openFileDialog.Filter = "XML文件(*.xml)|*.xml";
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
+                var oldSendPortViewModel = SendPortViewModel;
+                var oldRecvPortViewModel = RecvPortViewModel;
+                var oldVirtualLinksViewModel = VirtualLinksViewModel;
                 try
                 {
                     bool isExistField = false;
@@ -689,8 +692,8 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                     }
 
                                     
-                    sendPortViewModel.Clear();
-                    recvPortViewModel.Clear();
+                    sendPortViewModel = new ObservableCollection<AFDXPortViewModel>();
+                    recvPortViewModel = new ObservableCollection<AFDXPortViewModel>();
                     virtualLinksViewModel = new ObservableCollection<AFDXVirtualLinkViewModel>();
                     virtualLinksViewModel.Clear();                  
 
@@ -802,6 +805,9 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                 }
                 catch (Exception)
                 {
+                    SendPortViewModel = oldSendPortViewModel;
+                    RecvPortViewModel = oldRecvPortViewModel;
+                    VirtualLinksViewModel = oldVirtualLinksViewModel;
                     HandyControl.Controls.Growl.Error("xml文件配置导入有误");
                 }
             }
@@ -858,6 +864,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                 }
                 catch
                 {
+                    HandyControl.Controls.Growl.Error("json文件配置导入有误");
                 }
             }
         }

@@ -73,7 +73,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                 msgs.Clear();
                 if (LogicDesign != null)
                 {
-                    fatherController =  LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).First();
+                    fatherController =  LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).FirstOrDefault();
                     if (fatherController != null)
                     {
                         var fjson = (string)fatherController.GetAttribute("recvMsgsJson");
@@ -186,7 +186,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             base.ExportProperties(result);
             if (LogicDesign != null)
             {
-                fatherController = LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).First();
+                fatherController = LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).FirstOrDefault();
                 if (fatherController != null)
                 {
                     var fjson = (string)fatherController.GetAttribute("recvMsgsJson");
@@ -213,7 +213,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             {
                 result.VariableGuid = VariableItem?.Guid;
             }
-            result.fatherGuid= LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).First().Guid;
+            result.fatherGuid= LogicDesign?.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).FirstOrDefault()?.Guid;
             return result;
         }
 
@@ -230,7 +230,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             }
             else
             {
-                if (LogicDesign.GetVariables(true, true).Where(x => x.Guid == selectMsgGuid).FirstOrDefault() == null)
+                if (LogicDesign.GetVariables(true, true).Where(x => x.Guid == selectMsgGuid).FirstOrDefault() == null || ((MsgWFDXRecvModel)ExportProperties()).recvPort == null)
                 {
                     this.ErrorText = "选择的消息不存在或被删除，请重新选择";
                 }
@@ -268,6 +268,8 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             public ResourceService(ElementModel DataModel)
             {
                 dataModel = new MsgWFDXRecvModel();
+                dataModel.Guid = ObjHelper.GetProperty<string>(DataModel, nameof(dataModel.Guid));
+                dataModel.Name = ObjHelper.GetProperty<string>(DataModel, nameof(dataModel.Name));
                 dataModel.recvPort = ObjHelper.GetProperty<AFDXPort>(DataModel, nameof(dataModel.recvPort));
                 dataModel.fatherGuid = ObjHelper.GetProperty<string>(DataModel, nameof(dataModel.fatherGuid));
                 dataModel.selectMsgGuid = ObjHelper.GetProperty<string>(DataModel, nameof(dataModel.selectMsgGuid));

@@ -113,6 +113,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             }
             set
             {
+                msgDataBindingEditInfo.selectMsgGuid = value;
                 changeSendVarialbeItem();
             }
         }
@@ -180,7 +181,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             base.ExportProperties(result);
             if (LogicDesign != null)
             {
-                fatherController = LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).First();
+                fatherController = LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).FirstOrDefault();
                 if (fatherController != null)
                 {
                     List<AFDXPort> msgs = JsonConvert.DeserializeObject<List<AFDXPort>>((string)fatherController.GetAttribute("sendMsgsJson"));
@@ -197,7 +198,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                     }
                 }
             }
-            result.fatherGuid = LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).First().Guid;
+            result.fatherGuid = LogicDesign?.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).FirstOrDefault()?.Guid;
             result.msgDataBindingEditInfo = this.msgDataBindingEditInfo;
             return result;
         }
@@ -208,7 +209,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             {
                 this.ErrorText = "未选择消息";
             }
-            else if (LogicDesign.GetVariables(true, true).Where(x => x.Guid == msgDataBindingEditInfo.selectMsgGuid).FirstOrDefault() == null)
+            else if (LogicDesign.GetVariables(true, true).Where(x => x.Guid == msgDataBindingEditInfo.selectMsgGuid).FirstOrDefault() == null || ((MsgWFDXSamplingSendModel)ExportProperties()).sendPort == null)
             {
                 this.ErrorText = "选择的消息不存在或被删除，请重新选择";
             }
@@ -247,6 +248,8 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             public ResourceService(ElementModel DataModel)
             {
                 dataModel = new MsgWFDXSamplingSendModel();
+                dataModel.Guid = DataModel.GetProperty<string>("Guid");
+                dataModel.Name = DataModel.GetProperty<string>("Name");
                 dataModel.msgDataBindingEditInfo = DataModel.GetProperty<MsgDataBindingEditInfo>("msgDataBindingEditInfo");
                 dataModel.sendPort = DataModel.GetProperty<AFDXPort>("sendPort");
                 dataModel.fatherGuid = DataModel.GetProperty<string>("fatherGuid");

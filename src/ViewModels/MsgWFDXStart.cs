@@ -50,8 +50,8 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             base.ExportProperties(result);
             if (LogicDesign != null)
             {
-                result.endSystemJson = (string)LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).First().GetAttribute("endSystemJson");
-                result.fatherGuid = LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).First().Guid;
+                result.endSystemJson = (string)LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).FirstOrDefault()?.GetAttribute("endSystemJson");
+                result.fatherGuid = LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).FirstOrDefault()?.Guid;
             }
             return result;
         }
@@ -119,10 +119,10 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                 }
                 jsonStr = JsonConvert.SerializeObject(jo);
 
-                File.WriteAllText(snippet,jsonStr);
+                File.WriteAllText(Path.Combine(Path.GetTempPath(), snippet),jsonStr);
 
                 string restart = "";
-                restart += controlName + ".open()\r\n" + controlName + ".start('" + jsonStr + "')";
+                restart += controlName + ".open()\r\n" + controlName + ".start('" + jsonStr.Replace("\\", "\\\\").Replace("'", "\\'") + "')";
                 return restart;
             }
         }

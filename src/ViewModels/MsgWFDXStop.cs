@@ -46,7 +46,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
         {
             MsgWFDXStopModel result = new MsgWFDXStopModel();
             base.ExportProperties(result);
-            result.fatherGuid = LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).First().Guid;
+            result.fatherGuid = LogicDesign?.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).FirstOrDefault()?.Guid;
             return result;
         }
 
