@@ -16,17 +16,17 @@ namespace SelviRa.AFDXControllerComponents
         public void OnInitialized(IContainerProvider containerProvider)
         {
             var rm = containerProvider.Resolve<IRegionManager>();
-            const string asslmbnayName = "AFDXControllerAssembly";
-            var str = AssemblyHelper.GetAssemblyJson(asslmbnayName);
+            const string assemblyName = "AFDXControllerAssembly";
+            var str = AssemblyHelper.GetAssemblyJson(assemblyName);
             if (!string.IsNullOrEmpty(str))
             {
-                var ass = JsonHelper.DeserializeObject<Model.InnerModel.Assembly.AssemblyModel>(str);
+                var assemblyModel = JsonHelper.DeserializeObject<Model.InnerModel.Assembly.AssemblyModel>(str);
                 // Each component is stamped with the assembly name. It then goes to
                 // ComponentHelper.Components when FatherController is null or empty, and to
                 // ControllerComponents otherwise.
-                foreach (var c in ass.Components)
+                foreach (var c in assemblyModel.Components)
                 {
-                    c.AssemblyName = asslmbnayName;
+                    c.AssemblyName = assemblyName;
                     if (string.IsNullOrEmpty(c.FatherController))
                     {
                         ComponentHelper.Components.Add(c);

@@ -200,7 +200,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
         /// DisPlayName. Edits made to the link's id elsewhere reach this port's display only
         /// through this call.
         /// </summary>
-        public void VildsTextChanged(object sender, TextChangedEventArgs e)
+        public void VlIdTextChanged(object sender, TextChangedEventArgs e)
         {
             this.afdxPort.vlId = VirtualLink.vlId;
             RaisePropertyChanged("DisPlayName");
@@ -226,7 +226,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                 RaisePropertyChanged("DisPlayName");
             }
         }
-        private MsgDataInfoViewModel _MsgStuct;
+        private MsgDataInfoViewModel _MsgStruct;
         /// <summary>
         /// Created on first read around the port's msg, with this view model passed as owner, and
         /// then cached. Assigning a new one also stores its MsgDataInfo back into the port, so the
@@ -236,18 +236,18 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
         {
             get
             {
-                if (_MsgStuct == null)
+                if (_MsgStruct == null)
                 {
-                    _MsgStuct = new MsgDataInfoViewModel(afdxPort.msg,this);
+                    _MsgStruct = new MsgDataInfoViewModel(afdxPort.msg,this);
                 }
-                return _MsgStuct;
+                return _MsgStruct;
             }
             set
             {
-                if (_MsgStuct != value)
+                if (_MsgStruct != value)
                 {
-                    _MsgStuct = value;
-                    this.afdxPort.msg = _MsgStuct.MsgDataInfo;
+                    _MsgStruct = value;
+                    this.afdxPort.msg = _MsgStruct.MsgDataInfo;
                     RaisePropertyChanged("MsgStruct");
                 }
             }

@@ -57,7 +57,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
 
         /// <summary>
         /// When the same link object is also a port's aFDXVirtualLink, that port view model's
-        /// DisPlayName shows the new id only after its VildsTextChanged handler runs.
+        /// DisPlayName shows the new id only after its VlIdTextChanged handler runs.
         /// </summary>
         public int VlId
         {

@@ -707,7 +707,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                     endSystem.esId = int.Parse(ipAddress.Split('.')[2]);
 
 
-                    ObservableCollection<AFDXVirtualLinkViewModel> afdxVirtualLinkViewModel = new ObservableCollection<AFDXVirtualLinkViewModel>();
+                    ObservableCollection<AFDXVirtualLinkViewModel> afdxVirtualLinkViewModels = new ObservableCollection<AFDXVirtualLinkViewModel>();
                     foreach (XmlElement item in root.SelectNodes("ES_SndVL"))
                     {
                         AFDXVirtualLink link = new AFDXVirtualLink();
@@ -720,7 +720,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                         {
                             link.dstEsNames += item_1.Attributes["DstESName"].Value + ",";
                         }
-                        afdxVirtualLinkViewModel.Add(new AFDXVirtualLinkViewModel(link));
+                        afdxVirtualLinkViewModels.Add(new AFDXVirtualLinkViewModel(link));
                     }
                     foreach (XmlElement item in root.SelectNodes("ES_RcvVL"))
                     {
@@ -731,9 +731,9 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                         {
                             link.dstEsNames += item_1.Attributes["DstESName"].Value + ",";
                         }
-                        afdxVirtualLinkViewModel.Add(new AFDXVirtualLinkViewModel(link));
+                        afdxVirtualLinkViewModels.Add(new AFDXVirtualLinkViewModel(link));
                     }
-                    VirtualLinksViewModel = afdxVirtualLinkViewModel;
+                    VirtualLinksViewModel = afdxVirtualLinkViewModels;
 
                     foreach (XmlElement item in root.SelectNodes("ReceivePort"))
                     {
@@ -835,7 +835,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                             var subVLID = msg["SubVLID"].ToObject<int>();
                             var SrcPort = msg["SrcPort"].ToObject<int>();
                             var DstPort = msg["DstPort"].ToObject<int>();
-                            int guid = msg["id"].ToObject<int>();
+                            int portId = msg["id"].ToObject<int>();
                             string MsgStruct = msg["MsgStruct"].ToString();
                             string msgName = msg["Name"].ToString();
                             Model.InnerModel.MsgDataInfo dataInfo = JsonConvert.DeserializeObject<MsgDataInfo>(MsgStruct);
@@ -843,7 +843,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                             dataInfo.Guid = Guid.NewGuid().ToString().Replace("-","");
                             foreach(var item in SendPortViewModel)
                             {
-                                if (guid == item.afdxPort.portId)
+                                if (portId == item.afdxPort.portId)
                                 {
                                     item.afdxPort.msg = dataInfo;
                                     item.MsgName = msgName;
@@ -851,7 +851,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                             }
                             foreach (var item in RecvPortViewModel)
                             {
-                                if (guid == item.afdxPort.portId)
+                                if (portId == item.afdxPort.portId)
                                 {
                                     item.afdxPort.msg = dataInfo;
                                     item.MsgName = msgName;

@@ -101,7 +101,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             /// </summary>
             public string GetLogicCodeSnippet(ICodeManagementService varManageService)
             {
-                string snippet = "es.json";
+                string fileName = "es.json";
                 string controlName = varManageService.GetVarName(dataModel.fatherGuid);
                 String jsonStr = dataModel.endSystemJson;
                 JObject jo = JsonConvert.DeserializeObject<JObject>(jsonStr);
@@ -119,7 +119,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                 }
                 jsonStr = JsonConvert.SerializeObject(jo);
 
-                File.WriteAllText(Path.Combine(Path.GetTempPath(), snippet),jsonStr);
+                File.WriteAllText(Path.Combine(Path.GetTempPath(), fileName),jsonStr);
 
                 string restart = "";
                 restart += controlName + ".open()\r\n" + controlName + ".start('" + jsonStr.Replace("\\", "\\\\").Replace("'", "\\'") + "')";

@@ -59,7 +59,7 @@ namespace SelviRa.AFDXControllerComponents.Views
         /// When a row click clears the header flag through its binding, the rows are therefore not
         /// all wiped.
         /// </summary>
-        private void CheckBox_Click_1(object sender, RoutedEventArgs e)
+        private void CheckBoxHead_Click(object sender, RoutedEventArgs e)
         {
             var model = DataContext as MsgDataBindingEditorViewModel;
             if (model!=null)

@@ -22,7 +22,7 @@ namespace SelviRa.AFDXControllerComponents.Resource.Styles
 
         private void VlId_TextChanged(object sender, TextChangedEventArgs e)
         {
-            ((MsgWFDXController)((FrameworkElement)sender).DataContext).SelectPort?.VildsTextChanged(sender, e);
+            ((MsgWFDXController)((FrameworkElement)sender).DataContext).SelectPort?.VlIdTextChanged(sender, e);
         }
     }
 }
