@@ -695,7 +695,6 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                     sendPortViewModel = new ObservableCollection<AFDXPortViewModel>();
                     recvPortViewModel = new ObservableCollection<AFDXPortViewModel>();
                     virtualLinksViewModel = new ObservableCollection<AFDXVirtualLinkViewModel>();
-                    virtualLinksViewModel.Clear();                  
 
                     string file_name = openFileDialog.FileName;
                     XmlDocument xmlDocument = new XmlDocument();
@@ -822,7 +821,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             {
                 try
                 {
-                    Newtonsoft.Json.Linq.JObject root = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(File.ReadAllText(openFileDialog.FileName));
+                    JObject root = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(openFileDialog.FileName));
                     if (root["VirtualLinks"] == null)
                     {
                         return;
@@ -838,7 +837,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                             int portId = msg["id"].ToObject<int>();
                             string MsgStruct = msg["MsgStruct"].ToString();
                             string msgName = msg["Name"].ToString();
-                            Model.InnerModel.MsgDataInfo dataInfo = JsonConvert.DeserializeObject<MsgDataInfo>(MsgStruct);
+                            MsgDataInfo dataInfo = JsonConvert.DeserializeObject<MsgDataInfo>(MsgStruct);
                             dataInfo.RefreshGuid();
                             dataInfo.Guid = Guid.NewGuid().ToString().Replace("-","");
                             foreach(var item in SendPortViewModel)

@@ -6,7 +6,6 @@ using SelviRa.Model.ExportModel;
 using SelviRa.AFDXControllerComponents.Models.ExportModel;
 using SelviRa.Model.InnerModel;
 using SelviRa.Model.InnerModel.ControllerMsgModels;
-using SelviRa.Model.InnerModel.TreeNode;
 using SelviRa.Model.InnerModel.VariableModel;
 using SelviRa.Toolkit.ViewMdoels;
 using SelviRa.Core.ViewModels;
@@ -84,15 +83,11 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                             {
                                 if(msg.msg.SignalInMsgs.Count > 0)
                                 {
-                                    int d = (int)msg.type;
-                                    if (msg.msg.SignalInMsgs.Count > 0)
+                                    MsgDataInfoViewModel itemNew = new MsgDataInfoViewModel(msg.msg, this);
+                                    msgs.Add(itemNew);
+                                    if (selectMsgGuid == msg.msg.Guid)
                                     {
-                                        MsgDataInfoViewModel itemNew = new MsgDataInfoViewModel(msg.msg, this);
-                                        msgs.Add(itemNew);
-                                        if (selectMsgGuid == msg.msg.Guid)
-                                        {
-                                            SelectMsg = itemNew;
-                                        }
+                                        SelectMsg = itemNew;
                                     }
                                 }
                             }
@@ -124,8 +119,6 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
         private ObservableCollection<MsgDataInfoViewModel> msgs = new ObservableCollection<MsgDataInfoViewModel>();
 
         private string _msgName = "";
-
-        List<ComboBoxItemTreeNode> items;
 
         public string msgName
         {
@@ -302,8 +295,6 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             /// <returns></returns>
             public string GetEventFunctionRegistCode(ICodeManagementService varManageService)
             {
-                var tabSig = CodeSnippetSpaceStringHelper.tabSig;
-
                 var controllVarName = varManageService.GetVarName(dataModel.fatherGuid);
 
                 int id = dataModel.recvPort.portId;
@@ -318,12 +309,10 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             /// <returns></returns>
             public string GetLogicCodeSnippet(ICodeManagementService varManageService)
             {
-                var tabSig = CodeSnippetSpaceStringHelper.tabSig;
                 var codeSnippet = "";
 
                 var controllVarName = varManageService.GetVarName(dataModel.fatherGuid);
 
-                AFDXPort port = dataModel.recvPort;
                 var msg = dataModel.recvPort.msg;
                 if (dataModel.VariableGuid != null)
                 {

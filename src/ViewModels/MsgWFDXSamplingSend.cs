@@ -283,8 +283,8 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
                 string snippet = "";
                 string sendValueName = "sendData";
                 string controlName = varManageService.GetVarName(dataModel.fatherGuid);
-                int portId = 0;
-                MsgDataInfo msgItem = new MsgDataInfo();
+                int portId;
+                MsgDataInfo msgItem;
                 AFDXPort port = dataModel.sendPort;
                 portId = port.portId;
                 msgItem = port.msg;

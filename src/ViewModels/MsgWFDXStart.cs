@@ -121,9 +121,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
 
                 File.WriteAllText(Path.Combine(Path.GetTempPath(), fileName),jsonStr);
 
-                string restart = "";
-                restart += controlName + ".open()\r\n" + controlName + ".start('" + jsonStr.Replace("\\", "\\\\").Replace("'", "\\'") + "')";
-                return restart;
+                return controlName + ".open()\r\n" + controlName + ".start('" + jsonStr.Replace("\\", "\\\\").Replace("'", "\\'") + "')";
             }
         }
     }

@@ -97,9 +97,7 @@ namespace SelviRa.AFDXControllerComponents.ViewModels
             public string GetLogicCodeSnippet(ICodeManagementService varManageService)
             {
                 string controlName = varManageService.GetVarName(dataModel.fatherGuid);
-                string stop = "";
-                stop += controlName + ".close()";
-                return stop;
+                return controlName + ".close()";
             }
         }
     }

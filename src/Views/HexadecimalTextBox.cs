@@ -21,9 +21,8 @@ namespace SelviRa.AFDXControllerComponents.Views
             {
                 // HexNumber accepts 0-9 and A-F in either case, so "b" parses to 11 and passes,
                 // while "g" fails and is rejected.
-                int id = 0;
                 // 先进行接口文本框输入判断是否为十六进制
-                if (!int.TryParse(e.Text, System.Globalization.NumberStyles.HexNumber, null, out id))
+                if (!int.TryParse(e.Text, System.Globalization.NumberStyles.HexNumber, null, out _))
                 {
                     // 输入的字符串非十六进制
                     EHandled(sender, e);

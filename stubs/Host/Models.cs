@@ -159,13 +159,6 @@ namespace SelviRa.Model.InnerModel.VariableModel
     }
 }
 
-namespace SelviRa.Model.InnerModel.TreeNode
-{
-    public class ComboBoxItemTreeNode
-    {
-    }
-}
-
 namespace SelviRa.Model.InnerModel.Assembly
 {
     /// <summary>A component that a plug-in offers: its class, and the controller it is placed under, if any.</summary>
