@@ -3,7 +3,6 @@
  * components hand it, the code management service that names variables and indents code, and the
  * helper that writes Python for messages and their signals.
  */
-using SelviRa.Core.Helpers;
 using SelviRa.Model.Enums;
 using SelviRa.Model.InnerModel;
 using System.Collections.Generic;
@@ -29,7 +28,7 @@ namespace SelviRa.Interfaces
 
         public string Indent(string code, int indentNum)
         {
-            var tab = string.Concat(Enumerable.Repeat(CodeSnippetSpaceStringHelper.tabSig, indentNum));
+            var tab = new string(' ', 4 * indentNum);
             return string.Join("\n", code.Replace("\r\n", "\n").Split('\n').Select(line => line.Length > 0 ? tab + line : line));
         }
     }
@@ -55,14 +54,11 @@ namespace SelviRa.Model.CodeGeneratorModels
         {
             Guid = guid;
             Name = name;
-            CodeSnippet = codeSnippet;
         }
 
         public string Guid { get; }
 
         public string Name { get; }
-
-        public string CodeSnippet { get; }
     }
 
     /// <summary>An event block: the code that registers its event, and the code run when it fires.</summary>
@@ -70,10 +66,7 @@ namespace SelviRa.Model.CodeGeneratorModels
     {
         public EventBlockResourceModel(string guid, string name, string registCode = "", string codeSnippet = "") : base(guid, name, codeSnippet)
         {
-            RegistCode = registCode;
         }
-
-        public string RegistCode { get; }
     }
 
     public class LibResource
@@ -84,32 +77,14 @@ namespace SelviRa.Model.CodeGeneratorModels
     {
         public LibResourceModel(LibTypeEnum libType, string libName, ImportTypeEnum importType, string assemblyName, string moduleName)
         {
-            LibType = libType;
-            LibName = libName;
-            ImportType = importType;
-            AssemblyName = assemblyName;
-            ModuleName = moduleName;
         }
-
-        public LibTypeEnum LibType { get; }
-
-        public string LibName { get; }
-
-        public ImportTypeEnum ImportType { get; }
-
-        public string AssemblyName { get; }
-
-        public string ModuleName { get; }
     }
 
     public class PythonLibResource : LibResource
     {
         public PythonLibResource(LibResourceModel model)
         {
-            Model = model;
         }
-
-        public LibResourceModel Model { get; }
     }
 }
 

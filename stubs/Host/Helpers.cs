@@ -49,11 +49,6 @@ namespace SelviRa.Core.Helpers
         public static List<ComponentModel> ControllerComponents { get; } = new List<ComponentModel>();
     }
 
-    public static class CodeSnippetSpaceStringHelper
-    {
-        public const string tabSig = "    ";
-    }
-
     public static class CollectionHelper
     {
         public static void AddRange<T>(this ObservableCollection<T> collection, IEnumerable<T> items)
